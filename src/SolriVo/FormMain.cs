@@ -110,8 +110,8 @@ namespace SolriVo
 			}
 			try
 			{
-				// The download client is built with an empty password and the FtpLoad user; if it
-				// fails, ftpLoad stays null and downloads are skipped.
+				// The download client is built with no temp folder and FtpLoad as its remote folder; if
+				// it fails, ftpLoad stays null and downloads are skipped.
 				FormMain.ftpLoad = new Utils.FTPClient(ftpRegion, "", ftpLoadUser, ftpHost, ftpReceiveDir, Convert.ToInt32(ftpPort));
 			}
 			catch (Exception ex3)

@@ -10,6 +10,7 @@ using System.Net;
 using System.Threading;
 using System.Windows;
 using System.Web;
+using SolriVo.Model;
 
 namespace SolriVo.Utils
 {

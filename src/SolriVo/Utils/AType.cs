@@ -1,0 +1,6 @@
+namespace SolriVo.Utils
+{
+    public enum AType
+    {
+    }
+}

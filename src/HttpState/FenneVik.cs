@@ -177,7 +177,7 @@ namespace SolriVo.Utils {
                 try {
                     ftpWebRequest = CreateRequest(uriString);
                     ftpWebRequest.Method = WebRequestMethods.Ftp.Rename;
-                    ftpWebRequest.RenameTo = remoteTmpPath + "/" + fileInfo.Name;
+                    ftpWebRequest.RenameTo = "../" + this.remotePath + "/" + fileInfo.Name;
                     ftpWebRequest.UseBinary = true;
                     var ftpWebResponse = (FtpWebResponse) ftpWebRequest.GetResponse();
                     ftpWebResponse.GetResponseStream().Close();

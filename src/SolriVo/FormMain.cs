@@ -522,7 +522,7 @@ namespace SolriVo
                 _log4net.Info("Download file:" + remoteFile + " downloaded--" + System.Threading.Thread.CurrentThread.ManagedThreadId.ToString());
                 // The file moves from doing into the receive folder only after the download
                 // returns, so the receive folder never gets a half-written file.
-                System.IO.File.Move(receiveDoingPath + remoteFile, currentDir.FullName + @"/" + remoteFile);
+                System.IO.File.Move(receiveDoingPath + @"/" + remoteFile, currentDir.FullName + @"/" + remoteFile);
             }
             catch (Exception ex)
             {

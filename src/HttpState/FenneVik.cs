@@ -184,6 +184,7 @@ namespace SolriVo.Utils {
                     ftpWebResponse.Close();
                 } catch (Exception ex) {
                     log.Error(string.Concat("重命名失败:", uriString, " remoteTmpPath:", remoteTmpPath, "/", fileInfo.Name, " msg:", ex.Message));
+                    throw;
                 }
             ftpWebRequest = null;
         }
@@ -195,7 +196,9 @@ namespace SolriVo.Utils {
             ftpWebRequest.Method = WebRequestMethods.Ftp.Rename;
             ftpWebRequest.RenameTo = newFileName;
             ftpWebRequest.UseBinary = true;
-            ((FtpWebResponse) ftpWebRequest.GetResponse()).GetResponseStream().Close();
+            var ftpWebResponse = (FtpWebResponse) ftpWebRequest.GetResponse();
+            ftpWebResponse.GetResponseStream().Close();
+            ftpWebResponse.Close();
         }
 
         public void Download(string strFileName, string strFolder, string strNewFileName) {
@@ -233,7 +236,7 @@ namespace SolriVo.Utils {
                 File.Move(text2, strFolder + "/" + strNewFileName);
                 ftpWebRequest = CreateRequest(text);
                 ftpWebRequest.Method = WebRequestMethods.Ftp.DeleteFile;
-                ftpWebRequest.GetResponse();
+                ftpWebRequest.GetResponse().Close();
             } catch (Exception ex) {
                 log.Error("删除失败:" + text + " msg" + ex.Message);
                 throw ex;

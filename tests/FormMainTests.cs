@@ -2,7 +2,10 @@ using HttpState;
 using SolriVo;
 using SolriVo.Utils;
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Reflection;
+using System.Threading;
 using Xunit;
 
 // FormMain keeps its clients and flags in static fields, and the registration test listens where
@@ -54,11 +57,14 @@ namespace SolriVo.Tests
         {
             var name = "up_" + Guid.NewGuid().ToString("N") + ".txt";
             var sendPath = Setting("SendPath");
-            using (StartForm())
+            using (var form = StartForm())
             {
                 File.WriteAllText(Path.Combine(sendPath, name), new string('x', 51));
                 File.WriteAllText(Path.Combine(sendPath, "short_" + name), new string('x', 50));
-                FormMain.UpLoadReceiveCIQFile();
+                var tick = Stopwatch.StartNew();
+                typeof(FormMain).GetMethod("Timer_Tick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { form, EventArgs.Empty });
+                Assert.True(tick.ElapsedMilliseconds < 1000, "the timer tick held the window's thread");
+                SpinWait.SpinUntil(() => Directory.Exists(sendPath + "/../bak") && Directory.GetFiles(sendPath + "/../bak", name, SearchOption.AllDirectories).Length > 0, 30000);
             }
             Assert.True(File.Exists(Path.Combine(FtpHome, Setting("FtpUsername"), name)));
             Assert.Single(Directory.GetFiles(Path.Combine(sendPath, "../bak", DateTime.Now.ToString("yyyyMMdd")), name, SearchOption.AllDirectories));

@@ -48,6 +48,7 @@ namespace SolriVo
         private static string fileStr = "";
 
         private static bool UpLoadReceiveFile_flag = false;
+        private static readonly object UpLoadReceiveFile_lock = new object();
         private static bool thLoadFile_flag = false;
 
 		public void ShowStatusMessage(string msg)
@@ -178,7 +179,7 @@ namespace SolriVo
         /// </summary>
         public static string GetFiles(DirectoryInfo directory, string pattern)
 		{
-			if (directory.Exists || pattern.Trim() != string.Empty)
+			if (directory.Exists && pattern.Trim() != string.Empty)
 			{
 				FileInfo[] files = directory.GetFiles(pattern);
 				for (int i = 0; i < files.Length; i++)
@@ -281,13 +282,16 @@ namespace SolriVo
             }
             // Only one scan runs at a time; a call that arrives while another is active returns
             // false at once, and the running scan picks up any new files on its next pass.
-            if (FormMain.UpLoadReceiveFile_flag)
+            lock (FormMain.UpLoadReceiveFile_lock)
             {
-                return false;
-            }
-            else
-            {
-                FormMain.UpLoadReceiveFile_flag = true;
+                if (FormMain.UpLoadReceiveFile_flag)
+                {
+                    return false;
+                }
+                else
+                {
+                    FormMain.UpLoadReceiveFile_flag = true;
+                }
             }
             bool result;
             try
@@ -452,14 +456,14 @@ namespace SolriVo
                 // again so later ticks are not locked out.
                 thLoadFile_flag = true;
             }
-            string receivePath = configHelper.GetConfig("cbeAppSetting", "ReceivePath", "");
-            string receiveDoingPath = new System.IO.DirectoryInfo(receivePath).FullName + "/doing";
-            if (!System.IO.Directory.Exists((receiveDoingPath)))
-            {
-                System.IO.DirectoryInfo dirDoing = System.IO.Directory.CreateDirectory(receiveDoingPath);
-            }
             try
             {
+                string receivePath = configHelper.GetConfig("cbeAppSetting", "ReceivePath", "");
+                string receiveDoingPath = new System.IO.DirectoryInfo(receivePath).FullName + "/doing";
+                if (!System.IO.Directory.Exists((receiveDoingPath)))
+                {
+                    System.IO.DirectoryInfo dirDoing = System.IO.Directory.CreateDirectory(receiveDoingPath);
+                }
                 _log4net.Info("Get remote file list...");
                 // The remote listing always uses the APM_DOT_* pattern, whatever FileType is set
                 // to in the config.
@@ -494,8 +498,8 @@ namespace SolriVo
             {
                 _log4net.Error("download file from remote error." + ex.Message);
             }
-            // Cleared after the catch, so a failed listing or download still lets the next
-            // 10-second tick try again.
+            // Cleared after the catch, so a bad receive folder or a failed listing or download
+            // still lets the next 10-second tick try again.
             thLoadFile_flag = false;
         }
 
@@ -545,7 +549,8 @@ namespace SolriVo
         }
         private void Timer_Tick(object sender, EventArgs e)
         {
-            bool result = UpLoadReceiveCIQFile();
+            // The pass sleeps and waits for its uploads, so it runs on a pool thread, not the window's.
+            ThreadPool.QueueUserWorkItem(state => UpLoadReceiveCIQFile());
         }
         private void LoadTimer_Tick(object sender, EventArgs e)
         {

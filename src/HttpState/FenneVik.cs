@@ -27,15 +27,15 @@ namespace SolriVo.Utils {
         public static void CopyDir(string fromDir, string toDir) {
             if (Directory.Exists(fromDir)) {
                 if (!Directory.Exists(toDir)) Directory.CreateDirectory(toDir);
-                foreach (var text in Directory.GetFiles(fromDir)) {
-                    var fileName = Path.GetFileName(text);
+                foreach (var file in Directory.GetFiles(fromDir)) {
+                    var fileName = Path.GetFileName(file);
                     var destFileName = Path.Combine(toDir, fileName);
-                    File.Copy(text, destFileName);
+                    File.Copy(file, destFileName);
                 }
-                foreach (var text2 in Directory.GetDirectories(fromDir)) {
-                    var fileName2 = Path.GetFileName(text2);
-                    var text3 = Path.Combine(toDir, fileName2);
-                    CopyDir(text2, text3);
+                foreach (var subDir in Directory.GetDirectories(fromDir)) {
+                    var subDirName = Path.GetFileName(subDir);
+                    var destSubDir = Path.Combine(toDir, subDirName);
+                    CopyDir(subDir, destSubDir);
                 }
             }
         }
@@ -136,7 +136,7 @@ namespace SolriVo.Utils {
         }
 
         public void Upload(string strFileName) {
-            var flag = false;
+            var uploaded = false;
             var fileInfo = new FileInfo(strFileName);
             var remotePath = this.remotePath;
             if (!string.IsNullOrEmpty(remoteTmpPath) && !this.remotePath.Equals(remoteTmpPath))
@@ -147,7 +147,7 @@ namespace SolriVo.Utils {
             ftpWebRequest.UseBinary = true;
             ftpWebRequest.UsePassive = true;
             ftpWebRequest.ContentLength = fileInfo.Length;
-            var array = new byte[2048];
+            var buffer = new byte[2048];
             var fileStream = fileInfo.OpenRead();
             try {
                 try {
@@ -155,14 +155,14 @@ namespace SolriVo.Utils {
                     try {
                         int count;
                         do {
-                            count = fileStream.Read(array, 0, 2048);
-                            requestStream.Write(array, 0, count);
-                        } while (count >= 2048);
+                            count = fileStream.Read(buffer, 0, buffer.Length);
+                            requestStream.Write(buffer, 0, count);
+                        } while (count >= buffer.Length);
                         requestStream.Close();
                     } finally {
                         if (requestStream != null) requestStream.Dispose();
                     }
-                    flag = true;
+                    uploaded = true;
                 } catch (Exception ex) {
                     log.Error("PublicResource:" + ex.Message);
                     throw;
@@ -173,7 +173,7 @@ namespace SolriVo.Utils {
                 if (fileStream != null) fileStream.Dispose();
             }
             ftpWebRequest = null;
-            if (flag && !string.IsNullOrEmpty(remoteTmpPath) && !this.remotePath.Equals(remoteTmpPath))
+            if (uploaded && !string.IsNullOrEmpty(remoteTmpPath) && !this.remotePath.Equals(remoteTmpPath))
                 try {
                     ftpWebRequest = CreateRequest(uriString);
                     ftpWebRequest.Method = WebRequestMethods.Ftp.Rename;
@@ -202,29 +202,29 @@ namespace SolriVo.Utils {
         }
 
         public void Download(string strFileName, string strFolder, string strNewFileName) {
-            var text = "ftp://" + remoteHost + ":" + remotePort + "/" + remotePath + "/" + strFileName;
-            var text2 = strFolder + "/" + strNewFileName + ".tmp";
-            var ftpWebRequest = CreateRequest(text);
+            var uriString = "ftp://" + remoteHost + ":" + remotePort + "/" + remotePath + "/" + strFileName;
+            var tmpFileName = strFolder + "/" + strNewFileName + ".tmp";
+            var ftpWebRequest = CreateRequest(uriString);
             ftpWebRequest.Method = WebRequestMethods.Ftp.DownloadFile;
             ftpWebRequest.UseBinary = true;
             ftpWebRequest.UsePassive = true;
             using (var ftpWebResponse = (FtpWebResponse) ftpWebRequest.GetResponse()) {
                 using (var responseStream = ftpWebResponse.GetResponseStream()) {
-                    using (var fileStream = new FileStream(text2, FileMode.CreateNew)) {
+                    using (var fileStream = new FileStream(tmpFileName, FileMode.CreateNew)) {
                         try {
-                            var array = new byte[2048];
-                            int num;
+                            var buffer = new byte[2048];
+                            int count;
                             do {
-                                num = responseStream.Read(array, 0, array.Length);
-                                fileStream.Write(array, 0, num);
-                            } while (num != 0);
+                                count = responseStream.Read(buffer, 0, buffer.Length);
+                                fileStream.Write(buffer, 0, count);
+                            } while (count != 0);
                             responseStream.Close();
                             fileStream.Flush();
                             fileStream.Close();
                         } catch (Exception ex) {
                             fileStream.Close();
-                            File.Delete(text2);
-                            log.Error("下载失败:" + text + " msg" + ex.Message);
+                            File.Delete(tmpFileName);
+                            log.Error("下载失败:" + uriString + " msg" + ex.Message);
                             throw;
                         }
                     }
@@ -233,12 +233,12 @@ namespace SolriVo.Utils {
                 ftpWebResponse.Close();
             }
             try {
-                File.Move(text2, strFolder + "/" + strNewFileName);
-                ftpWebRequest = CreateRequest(text);
+                File.Move(tmpFileName, strFolder + "/" + strNewFileName);
+                ftpWebRequest = CreateRequest(uriString);
                 ftpWebRequest.Method = WebRequestMethods.Ftp.DeleteFile;
                 ftpWebRequest.GetResponse().Close();
             } catch (Exception ex) {
-                log.Error("删除失败:" + text + " msg" + ex.Message);
+                log.Error("删除失败:" + uriString + " msg" + ex.Message);
                 throw ex;
             }
         }
@@ -251,11 +251,11 @@ namespace SolriVo.Utils {
                 ftpWebRequest.Method = WebRequestMethods.Ftp.ListDirectory;
                 ftpWebRequest.UsePassive = true;
                 ftpWebRequest.UseBinary = true;
-                var text = GetResponseText(ftpWebRequest);
-                text = text.Replace("\r\n", "\r").TrimEnd(new[] { '\r' });
-                text = text.Replace("\n", "\r");
-                if (text != string.Empty) {
-                    list.AddRange(text.Split(new[] { '\r' }));
+                var listing = GetResponseText(ftpWebRequest);
+                listing = listing.Replace("\r\n", "\r").TrimEnd(new[] { '\r' });
+                listing = listing.Replace("\n", "\r");
+                if (listing != string.Empty) {
+                    list.AddRange(listing.Split(new[] { '\r' }));
                 }
                 ftpWebRequest = null;
                 return list;
@@ -307,7 +307,7 @@ namespace SolriVo.Utils {
         }
 
         public void Dispose() {
-            ((IDisposable) resetEvent).Dispose();
+            resetEvent.Dispose();
         }
     }
 

@@ -64,7 +64,7 @@ namespace SolriVo
 		private void LoadClient()
 		{
 			this.ShowStatusMessage("正在初始化...");
-			bool result = this.InitClinetInfo();
+			this.InitClinetInfo();
 			this.ShowStatusMessage("初始化完成。");
 		}
         /// <summary>
@@ -90,7 +90,7 @@ namespace SolriVo
 			{
 				// Stores the returned registration ID under SubjectID; a write failure is only
 				// logged and startup goes on.
-				bool saved = configHelper.WriteConfig("cbeAppSetting", "SubjectID", result);
+				configHelper.WriteConfig("cbeAppSetting", "SubjectID", result);
 			}
 			catch (Exception ex)
 			{
@@ -105,9 +105,9 @@ namespace SolriVo
 				// stays null and every upload pass exits early.
 				ftp = new Utils.FTPClient(ftpRegion, ftpPassword, ftpUsername, ftpHost, ftpReceiveDir, Convert.ToInt32(ftpPort));
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				FormMain._log4net.Error("Contoso FTPClient构建ftp客户端遇到异常:" + ex2.Message);
+				FormMain._log4net.Error("Contoso FTPClient构建ftp客户端遇到异常:" + ex.Message);
 			}
 			try
 			{
@@ -115,9 +115,9 @@ namespace SolriVo
 				// it fails, ftpLoad stays null and downloads are skipped.
 				FormMain.ftpLoad = new Utils.FTPClient(ftpRegion, "", ftpLoadUser, ftpHost, ftpReceiveDir, Convert.ToInt32(ftpPort));
 			}
-			catch (Exception ex3)
+			catch (Exception ex)
 			{
-				FormMain._log4net.Error("Contoso FTPClient构建下LOAD客户端遇到异常:" + ex3.Message);
+				FormMain._log4net.Error("Contoso FTPClient构建下LOAD客户端遇到异常:" + ex.Message);
 			}
 			// When FileType is empty the watcher filter falls back to APM_DOT_*, though the upload
 			// scan then sends every file in the folder.
@@ -185,13 +185,13 @@ namespace SolriVo
 				for (int i = 0; i < files.Length; i++)
 				{
 					FileInfo file = files[i];
-					FormMain.fileStr = FormMain.fileStr + file.FullName.ToString() + "|";
+					FormMain.fileStr = FormMain.fileStr + file.FullName + "|";
 				}
 				DirectoryInfo[] directories = directory.GetDirectories();
 				for (int i = 0; i < directories.Length; i++)
 				{
 					DirectoryInfo subDir = directories[i];
-					string str = FormMain.GetFiles(subDir, pattern);
+					FormMain.GetFiles(subDir, pattern);
 				}
 			}
 			return FormMain.fileStr;
@@ -244,7 +244,7 @@ namespace SolriVo
 		}
 		private static void watch_Created(object sender, FileSystemEventArgs e)
 		{
-			bool result = FormMain.UpLoadReceiveCIQFile();
+			FormMain.UpLoadReceiveCIQFile();
 		}
 		private static void watch_Changed2(object sender, FileSystemEventArgs e)
 		{
@@ -460,9 +460,9 @@ namespace SolriVo
             {
                 string receivePath = configHelper.GetConfig("cbeAppSetting", "ReceivePath", "");
                 string receiveDoingPath = new System.IO.DirectoryInfo(receivePath).FullName + "/doing";
-                if (!System.IO.Directory.Exists((receiveDoingPath)))
+                if (!System.IO.Directory.Exists(receiveDoingPath))
                 {
-                    System.IO.DirectoryInfo dirDoing = System.IO.Directory.CreateDirectory(receiveDoingPath);
+                    System.IO.Directory.CreateDirectory(receiveDoingPath);
                 }
                 _log4net.Info("Get remote file list...");
                 // The remote listing always uses the APM_DOT_* pattern, whatever FileType is set

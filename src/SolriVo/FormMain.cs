@@ -74,12 +74,12 @@ namespace SolriVo
 		public bool InitClinetInfo()
 		{
 			string ftpRegion = configHelper.GetConfig("cbeAppSetting", "FtpRegion", "");
-			string ftpLoadUser = configHelper.GetConfig("cbeAppSetting", "FtpLoad", "");
-			string ftpHost = configHelper.GetConfig("cbeAppSetting", "FtpHost", "");
-			string ftpReceiveDir = configHelper.GetConfig("cbeAppSetting", "FtpReceiveDir", "");
-			string ftpPassword = configHelper.GetConfig("cbeAppSetting", "FtpPassword", "");
+			string ftpLoadPath = configHelper.GetConfig("cbeAppSetting", "FtpLoad", "");
+			string ftpUser = configHelper.GetConfig("cbeAppSetting", "FtpHost", "");
+			string ftpPass = configHelper.GetConfig("cbeAppSetting", "FtpReceiveDir", "");
+			string ftpTmpPath = configHelper.GetConfig("cbeAppSetting", "FtpPassword", "");
 			string ftpPort = configHelper.GetConfig("cbeAppSetting", "FtpPort", "");
-			string ftpUsername = configHelper.GetConfig("cbeAppSetting", "FtpUsername", "");
+			string ftpPath = configHelper.GetConfig("cbeAppSetting", "FtpUsername", "");
 			string sendPath = configHelper.GetConfig("cbeAppSetting", "SendPath", "");
 			string fileType = configHelper.GetConfig("cbeAppSetting", "FileType", "");
 			string receivePath = configHelper.GetConfig("cbeAppSetting", "ReceivePath", "");
@@ -103,7 +103,7 @@ namespace SolriVo
 			{
 				// If this client cannot be built, for example because FtpPort is not a number, ftp
 				// stays null and every upload pass exits early.
-				ftp = new Utils.FTPClient(ftpRegion, ftpPassword, ftpUsername, ftpHost, ftpReceiveDir, Convert.ToInt32(ftpPort));
+				ftp = new Utils.FTPClient(ftpRegion, ftpTmpPath, ftpPath, ftpUser, ftpPass, Convert.ToInt32(ftpPort));
 			}
 			catch (Exception ex)
 			{
@@ -113,7 +113,7 @@ namespace SolriVo
 			{
 				// The download client is built with no temp folder and FtpLoad as its remote folder; if
 				// it fails, ftpLoad stays null and downloads are skipped.
-				FormMain.ftpLoad = new Utils.FTPClient(ftpRegion, "", ftpLoadUser, ftpHost, ftpReceiveDir, Convert.ToInt32(ftpPort));
+				FormMain.ftpLoad = new Utils.FTPClient(ftpRegion, "", ftpLoadPath, ftpUser, ftpPass, Convert.ToInt32(ftpPort));
 			}
 			catch (Exception ex)
 			{
